@@ -1,0 +1,9 @@
+using TelegramBotService.ViewModels;
+
+namespace ImageToBytes.SaveBytes
+{
+    public interface IBank_Images
+    {
+        Task SaveBank_ImageToBytes(Settings settings);
+    }
+}

@@ -1,0 +1,79 @@
+using DB_Services;
+using HtmlToImage;
+using TelegramBotService.ViewModels;
+
+namespace ImageToBytes.SaveBytes
+{
+    public class Market_Images : IMarket_Images
+    {
+        private readonly IConvertHtml convertHtml;
+        private readonly IDataBaseServices dataBaseServices;
+        public Market_Images(IConvertHtml _convertHtml, IDataBaseServices _dataBaseServices)
+        {
+            convertHtml = _convertHtml;
+            dataBaseServices = _dataBaseServices;
+        }
+
+        public Task SaveMarket_ImageToBytes(Settings settings)
+        {
+            try
+            {
+                var path1 = settings.Telegram.HtmPath + "market_rates.jpg";
+                byte[] marketRateImageBytes = new byte[2];
+                try
+                {
+                    marketRateImageBytes =  convertHtml.ConvertMarketRateForBot().Result;
+                }
+                catch (Exception)
+                {
+                    marketRateImageBytes = System.IO.File.ReadAllBytes(path1);
+                }
+
+                var path = settings.Telegram.ImagePath.Market;
+                if (!Directory.Exists(path))
+                {
+                    Directory.CreateDirectory(path);
+                }
+
+                try
+                {
+                    DirectoryInfo di = new DirectoryInfo(path);
+                    string imgName = "market_rates.jpg";
+
+                    using (MemoryStream ms = new MemoryStream(marketRateImageBytes))
+                    {
+                        using (FileStream fs = new FileStream(path + imgName, FileMode.Create))
+                        {
+                            ms.WriteTo(fs);
+                        }
+                    }
+                }
+                catch (Exception)
+                {
+                    throw;
+                }
+
+                try
+                {
+                    DirectoryInfo di = new DirectoryInfo(path);
+                    string textName = "market_rates_caption.txt";
+                    FileInfo f = new FileInfo(path + "\\" + textName);
+                    f.Delete();
+                    using (StreamWriter writer = new StreamWriter(path + "\\" + textName))
+                    {
+                        writer.WriteLine("<b>Бозор курси(норасмий)</b>\n\n🗓Cана — " + DateTime.Now.ToString("dd.MM.yyyy") + "\n⏰ Янгиланган вақт — " + dataBaseServices.GetLastTimeMarket() + "\n\nСўнгги валюта курслари — @sample_rates_bot\n");
+                    }
+                }
+                catch
+                {
+                    throw;
+                }
+            }
+            catch
+            {
+                throw;
+            }
+            return Task.FromResult(Task.FromResult(0));
+        }
+    }
+}
