@@ -46,9 +46,9 @@ namespace ImageToBytes.SaveBytes
                 {
                     DirectoryInfo di = new DirectoryInfo(path);
                     string textName = "birja_rates_caption.txt";
-                    FileInfo f = new FileInfo(path + "\\" + textName);
+                    FileInfo f = new FileInfo(Path.Combine(path, textName));
                     f.Delete();
-                    using (StreamWriter writer = new StreamWriter(path + "\\" + textName))
+                    using (StreamWriter writer = new StreamWriter(Path.Combine(path, textName)))
                     {
                         writer.WriteLine("<b>Валюта  биржаси курси</b>\n🗓Cана — " + DateTime.Now.ToString("dd.MM.yyyy") + "\n⏱ Янгиланган вақт - " + dataBaseServices.GetLastTimeBirja() + "\n\nСўнгги валюта курслари — @sample_rates_bot\n");
                     }

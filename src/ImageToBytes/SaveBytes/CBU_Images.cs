@@ -47,9 +47,9 @@ namespace ImageToBytes.SaveBytes
                 {
                     DirectoryInfo di = new DirectoryInfo(path);
                     string textName = "cbu_rates_caption.txt";
-                    FileInfo f = new FileInfo(path + "\\" + textName);
+                    FileInfo f = new FileInfo(Path.Combine(path, textName));
                     f.Delete();
-                    using (StreamWriter writer = new StreamWriter(path + "\\" + textName))
+                    using (StreamWriter writer = new StreamWriter(Path.Combine(path, textName)))
                     {
                         writer.WriteLine("<b>Марказий банк расмий курси\n🗓Cана — " + DateTime.Now.ToString("dd.MM.yyyy") + "\n⏰ Янгиланган вақт — " + dataBaseServices.GetLastTimeCbu() + "\n\nСўнгги валюта курслари — @sample_rates_bot\n</b>");
                     }

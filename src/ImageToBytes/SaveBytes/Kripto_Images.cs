@@ -46,9 +46,9 @@ namespace ImageToBytes.SaveBytes
                 {
                     DirectoryInfo di = new DirectoryInfo(path);
                     string textName = "kripto_currency_caption.txt";
-                    FileInfo f = new FileInfo(path + "\\" + textName);
+                    FileInfo f = new FileInfo(Path.Combine(path, textName));
                     f.Delete();
-                    using (StreamWriter writer = new StreamWriter(path + "\\" + textName))
+                    using (StreamWriter writer = new StreamWriter(Path.Combine(path, textName)))
                     {
                         writer.WriteLine("<b>Крипто валюта курслари</b>\n🗓<b>Cана — " + DateTime.Now.ToString("dd.MM.yyyy") + "</b>\n⏱ <b>Янгиланган вақт - " + dataBaseServices.GetLastTimeKripto() + "</b>\n\n<b>Сўнгги валюта курслари — @sample_rates_bot</b>\n");
                     }

@@ -63,9 +63,9 @@ namespace ImageToBytes.SaveBytes
                     {
                         cheapText += "- " + cheapRate.BankName + " - <code>" + cheapRate.SellRate + " сўм</code>\n";
                     }
-                    FileInfo f = new FileInfo(path + "\\" + textName);
+                    FileInfo f = new FileInfo(Path.Combine(path, textName));
                     f.Delete();
-                    using (StreamWriter writer = new StreamWriter(path + "\\" + textName))
+                    using (StreamWriter writer = new StreamWriter(Path.Combine(path, textName)))
                     {
                         writer.WriteLine("<b>Тижорат банкларида  рубл курси</b>\n🗓<b>Cана — " + DateTime.Now.ToString("dd.MM.yyyy") + "</b>\n⏱ <b>Янгиланган вақт - " + dataBaseServices.GetLastTimeRubl() + "</b>\n\nЭнг яхши сотиб олиш курси:\n" + expensiveText + "\n\nЭнг яхши сотув курси:\n" + cheapText + "\n\n<b>Сўнгги валюта курслари — @sample_rates_bot</b>\n");
                     }

@@ -1,0 +1,11 @@
+using Models;
+using ViewModels;
+
+namespace DB_Services
+{
+    public interface ICheckSendingDb
+    {
+        Task<CheckSending?> GetLastSending();
+        void Update(Currency currency);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Models
+{
+    public class CheckSending
+    {
+        public int GetLastImageGenerate { get; set; }
+    }
+}

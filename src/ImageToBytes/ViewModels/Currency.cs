@@ -1,0 +1,14 @@
+namespace ViewModels
+{
+    public enum Currency
+    {
+        Default,
+        BankRate,
+        BirjaRate,
+        CbuRate,
+        MarketRate,
+        RegionRate,
+        RublRate,
+        KriptoCurrency
+    }
+}
