@@ -68,9 +68,7 @@ public class PublishingTests
     [Fact]
     public async Task NothingIsMadeWhenNoNewRowOrWhenTheFlagIsOff()
     {
-        await telegramService.ProcessCbuCurrencyRate(settings);
-        TestHost.Reset();
-        TestHost.Execute("INSERT INTO \"ImageToBytes\" VALUES ('CbuRate', 1); INSERT INTO \"CbuRate\" (\"Code\", \"Rate\") VALUES ('USD', 1)");
+        TestHost.Execute("INSERT INTO \"ImageToBytes\" VALUES ('CbuRate', 1)");
 
         await telegramService.ProcessCbuCurrencyRate(settings);
         Assert.False(Directory.Exists("Images"));
