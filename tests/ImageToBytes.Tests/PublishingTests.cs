@@ -68,9 +68,10 @@ public class PublishingTests
     [Fact]
     public async Task NothingIsMadeWhenNoNewRowOrWhenTheFlagIsOff()
     {
-        TestHost.Execute("INSERT INTO \"ImageToBytes\" VALUES ('CbuRate', 1)");
+        TestHost.Execute("INSERT INTO \"ImageToBytes\" VALUES ('CbuRate', 1), ('KriptoCurrency', 1)");
 
         await telegramService.ProcessCbuCurrencyRate(settings);
+        await telegramService.ProcessKriptoCurrencyRate(settings);
         Assert.False(Directory.Exists("Images"));
         Assert.Empty(TestHost.Received);
 
@@ -88,7 +89,7 @@ public class PublishingTests
         settings.Telegram.Send.Default = "00:00";
 
         await telegramService.ProcessImageToByteDefault(settings, (await check.GetLastSending())?.GetLastImageGenerate ?? 0);
-        Assert.True(SpinWait.SpinUntil(() => TestHost.Received.Count == 7, TimeSpan.FromSeconds(30)));
+        Assert.Equal(7, TestHost.Received.Count);
         foreach (var file in new[] { "Bank/bank_rates", "Birja/birja_rates", "CBU/cbu_rates", "Market/market_rates", "Region/region_rates", "Rubl/rubl_rates", "Kripto/kripto_currency" })
         {
             AssertPicture(file);

@@ -37,11 +37,11 @@ public static class TestHost
         });
     }
 
-    // Writes the program's settings.json with SleepMinutes "0" and the sender pointed at the listener.
-    public static Settings WriteSettings()
+    // Writes the program's settings.json with the given SleepMinutes and the sender pointed at the listener.
+    public static Settings WriteSettings(string sleepMinutes = "0")
     {
         var settings = ImageToByteService.GetSettings();
-        settings.ThreadSettings.SleepMinutes = "0";
+        settings.ThreadSettings.SleepMinutes = sleepMinutes;
         settings.Telegram.SendApiUrlImage = Url;
         File.WriteAllText(Configuration.Path, JsonConvert.SerializeObject(settings));
         return settings;

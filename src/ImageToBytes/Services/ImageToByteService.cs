@@ -20,6 +20,7 @@ public class ImageToByteService
     private readonly CancellationTokenSource _cancellationTokenSource;
     private readonly CancellationToken _cancellationToken;
     private readonly Task _task;
+    private readonly int sleepSeconds;
 
     public static Settings GetSettings()
     {
@@ -51,6 +52,7 @@ public class ImageToByteService
         _cancellationTokenSource = new CancellationTokenSource();
         _cancellationToken = _cancellationTokenSource.Token;
         _task = new Task(DoWork, _cancellationToken);
+        sleepSeconds = int.Parse(settings.ThreadSettings.SleepMinutes) * 60000*4;
 
     }
 
@@ -77,7 +79,7 @@ public class ImageToByteService
                 {
                     var check_send = check_SendingDb?.GetLastSending()?.Result;
                     telegramService?.ProcessImageToByteDefault(settings, check_send?.GetLastImageGenerate ?? 0)
-                        .WaitAsync(_cancellationToken);
+                        .Wait(_cancellationToken);
                     _logger.LogInformation($"{DateTime.Now:u}\t\t:ProcessImageToByteDefault");
                 }
                 if (settings.EndPointSettings.ProcessRegionCurrencyRate)
@@ -117,15 +119,14 @@ public class ImageToByteService
                     telegramService?.ProcessKriptoCurrencyRate(settings).Wait(_cancellationToken);
                     _logger.LogInformation($"{DateTime.Now:u}\t\t:ProcessKriptoCurrencyRate");
                 }
-
-                var sleepSeconds = int.Parse(settings.ThreadSettings.SleepMinutes) * 60000*4;
-                Thread.Sleep(sleepSeconds);
-                _logger.LogInformation($"{DateTime.Now:u}\t\t:SLEPT FOR {sleepSeconds}");
             }
             catch (Exception e)
             {
                 _logger.LogError(e.ToString());
             }
+
+            _cancellationToken.WaitHandle.WaitOne(sleepSeconds);
+            _logger.LogInformation($"{DateTime.Now:u}\t\t:SLEPT FOR {sleepSeconds}");
 
             if (_cancellationToken.IsCancellationRequested)
                 _logger.LogWarning(_cancellationToken.ToString() ?? "");

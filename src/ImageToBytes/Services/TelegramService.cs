@@ -39,7 +39,7 @@ namespace ImageToBytes.Services
             check = _check;
         }
 
-        public Task ProcessImageToByteDefault(Settings settings, int count)
+        public async Task ProcessImageToByteDefault(Settings settings, int count)
         {
             var loggerFactory = LoggerFactory.Create(builder => builder.AddConsole());
             var _logger = loggerFactory.CreateLogger<TelegramService>();
@@ -50,8 +50,8 @@ namespace ImageToBytes.Services
                 {
                     try
                     {
-                        save_Images.Save_ImageToBytes(settings, rate);
-                        sendImages.SendImageForApi(settings, rate);
+                        await save_Images.Save_ImageToBytes(settings, rate);
+                        await sendImages.SendImageForApi(settings, rate);
                     }
                     catch (Exception e)
                     {
@@ -62,8 +62,6 @@ namespace ImageToBytes.Services
                 var currency = Currency.Default;
                 check.Update(currency);
             }
-
-            return Task.CompletedTask;
         }
 
         public async Task ProcessMarketCurrencyRate(Settings settings)
@@ -234,9 +232,12 @@ namespace ImageToBytes.Services
                     var currency = Currency.KriptoCurrency;
                     var db = await dataBaseServices.GetMaxId(currency.ToString());
                     var binary = await imageToBytes.GetMaxId(currency.ToString());
-                    await save_Images.Save_ImageToBytes(settings, currency.ToString());
-                    await imageToBytes.SaveMaxId(currency.ToString());
-                    await sendImages.SendImageForApi(settings, currency.ToString());
+                    if (db != binary)
+                    {
+                        await save_Images.Save_ImageToBytes(settings, currency.ToString());
+                        await imageToBytes.SaveMaxId(currency.ToString());
+                        await sendImages.SendImageForApi(settings, currency.ToString());
+                    }
                 }
             }
             catch (Exception e)
