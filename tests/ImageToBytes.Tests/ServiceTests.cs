@@ -8,7 +8,7 @@ public class ServiceTests
     public ServiceTests()
     {
         TestHost.Reset();
-        TestHost.WriteSettings("1");
+        TestHost.WriteSettings();
         // Today's default publication is done, so a round sends only the new Kripto picture.
         TestHost.Execute("INSERT INTO \"KriptoCurrency\" (\"Code\", \"Price\") VALUES ('BTC', 98000); INSERT INTO \"CheckSending\" VALUES ('Default', CURRENT_DATE, 1)");
     }

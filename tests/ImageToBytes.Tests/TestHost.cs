@@ -37,11 +37,11 @@ public static class TestHost
         });
     }
 
-    // Writes the program's settings.json with the given SleepMinutes and the sender pointed at the listener.
-    public static Settings WriteSettings(string sleepMinutes = "0")
+    // Writes the program's settings.json with SleepMinutes "1" (a sleep of minutes, which Stop must cut short) and the sender pointed at the listener.
+    public static Settings WriteSettings()
     {
         var settings = ImageToByteService.GetSettings();
-        settings.ThreadSettings.SleepMinutes = sleepMinutes;
+        settings.ThreadSettings.SleepMinutes = "1";
         settings.Telegram.SendApiUrlImage = Url;
         File.WriteAllText(Configuration.Path, JsonConvert.SerializeObject(settings));
         return settings;
