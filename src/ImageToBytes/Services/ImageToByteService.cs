@@ -20,7 +20,7 @@ public class ImageToByteService
     private readonly CancellationTokenSource _cancellationTokenSource;
     private readonly CancellationToken _cancellationToken;
     private readonly Task _task;
-    private readonly int sleepSeconds;
+    private readonly int sleepMilliseconds;
 
     public static Settings GetSettings()
     {
@@ -52,7 +52,7 @@ public class ImageToByteService
         _cancellationTokenSource = new CancellationTokenSource();
         _cancellationToken = _cancellationTokenSource.Token;
         _task = new Task(DoWork, _cancellationToken);
-        sleepSeconds = int.Parse(settings.ThreadSettings.SleepMinutes) * 60000*4;
+        sleepMilliseconds = int.Parse(settings.ThreadSettings.SleepMinutes) * 60000*4;
 
     }
 
@@ -125,8 +125,8 @@ public class ImageToByteService
                 _logger.LogError(e.ToString());
             }
 
-            _cancellationToken.WaitHandle.WaitOne(sleepSeconds);
-            _logger.LogInformation($"{DateTime.Now:u}\t\t:SLEPT FOR {sleepSeconds}");
+            _cancellationToken.WaitHandle.WaitOne(sleepMilliseconds);
+            _logger.LogInformation($"{DateTime.Now:u}\t\t:SLEPT FOR {sleepMilliseconds}");
 
             if (_cancellationToken.IsCancellationRequested)
                 _logger.LogWarning(_cancellationToken.ToString() ?? "");
