@@ -46,7 +46,6 @@ namespace ImageToBytes.SaveBytes
 
                 try
                 {
-                    DirectoryInfo di = new DirectoryInfo(path);
                     string textName = "bank_rates_caption.txt";
 
                     string cheapText = "";
@@ -78,7 +77,6 @@ namespace ImageToBytes.SaveBytes
 
                 var bankirChannelRateImageBytes = convertHtml.ConvertBankirChannel().Result;
                 try { 
-                DirectoryInfo di = new DirectoryInfo(path);
                 string imgName = "bankir_channel.jpg";
 
                 using (MemoryStream ms = new MemoryStream(bankirChannelRateImageBytes))
@@ -96,7 +94,6 @@ namespace ImageToBytes.SaveBytes
 
                 try
                 {
-                    DirectoryInfo di = new DirectoryInfo(path);
                     string textName = "bankir_channel_caption.txt";
 
                     string cheapText = "";

@@ -26,7 +26,6 @@ namespace ImageToBytes.SaveBytes
                 }
                 try
                 {
-                    DirectoryInfo di = new DirectoryInfo(path);
                     string imgName = "birja_rates.jpg";
 
                     using (MemoryStream ms = new MemoryStream(birjaRateImageBytes))
@@ -44,7 +43,6 @@ namespace ImageToBytes.SaveBytes
 
                 try
                 {
-                    DirectoryInfo di = new DirectoryInfo(path);
                     string textName = "birja_rates_caption.txt";
                     FileInfo f = new FileInfo(Path.Combine(path, textName));
                     f.Delete();

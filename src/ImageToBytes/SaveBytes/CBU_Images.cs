@@ -26,7 +26,6 @@ namespace ImageToBytes.SaveBytes
                 }
                 try
                 {
-                    DirectoryInfo di = new DirectoryInfo(path);
                     string imgName = "cbu_rates.jpg";
 
                     using (MemoryStream ms = new MemoryStream(cbuRateImageBytes))
@@ -45,7 +44,6 @@ namespace ImageToBytes.SaveBytes
 
                 try
                 {
-                    DirectoryInfo di = new DirectoryInfo(path);
                     string textName = "cbu_rates_caption.txt";
                     FileInfo f = new FileInfo(Path.Combine(path, textName));
                     f.Delete();

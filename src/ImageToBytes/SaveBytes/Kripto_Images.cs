@@ -44,7 +44,6 @@ namespace ImageToBytes.SaveBytes
 
                 try
                 {
-                    DirectoryInfo di = new DirectoryInfo(path);
                     string textName = "kripto_currency_caption.txt";
                     FileInfo f = new FileInfo(Path.Combine(path, textName));
                     f.Delete();

@@ -18,15 +18,14 @@ namespace ImageToBytes.SaveBytes
         {
             try
             {
-                var path1 = settings.Telegram.HtmPath + "market_rates.jpg";
-                byte[] marketRateImageBytes = new byte[2];
+                byte[] marketRateImageBytes;
                 try
                 {
                     marketRateImageBytes =  convertHtml.ConvertMarketRateForBot().Result;
                 }
                 catch (Exception)
                 {
-                    marketRateImageBytes = System.IO.File.ReadAllBytes(path1);
+                    marketRateImageBytes = File.ReadAllBytes(settings.Telegram.HtmPath + "market_rates.jpg");
                 }
 
                 var path = settings.Telegram.ImagePath.Market;
@@ -37,7 +36,6 @@ namespace ImageToBytes.SaveBytes
 
                 try
                 {
-                    DirectoryInfo di = new DirectoryInfo(path);
                     string imgName = "market_rates.jpg";
 
                     using (MemoryStream ms = new MemoryStream(marketRateImageBytes))
@@ -55,7 +53,6 @@ namespace ImageToBytes.SaveBytes
 
                 try
                 {
-                    DirectoryInfo di = new DirectoryInfo(path);
                     string textName = "market_rates_caption.txt";
                     FileInfo f = new FileInfo(Path.Combine(path, textName));
                     f.Delete();

@@ -26,7 +26,6 @@ namespace ImageToBytes.SaveBytes
                 }
                 try
                 {
-                    DirectoryInfo di = new DirectoryInfo(path);
                     string imgName = "region_rates.jpg";
 
                     using (MemoryStream ms = new MemoryStream(regionalRateImageBytes))
@@ -45,7 +44,6 @@ namespace ImageToBytes.SaveBytes
 
                 try
                 {
-                    DirectoryInfo di = new DirectoryInfo(path);
                     string textName = "region_rates_caption.txt";
                     FileInfo f = new FileInfo(Path.Combine(path, textName));
                     f.Delete();

@@ -27,7 +27,6 @@ namespace ImageToBytes.SaveBytes
                 }
                 try
                 {
-                    DirectoryInfo di = new DirectoryInfo(path);
                     string imgName = "rubl_rates.jpg";
 
                     using (MemoryStream ms = new MemoryStream(rublImageBytes))
@@ -45,7 +44,6 @@ namespace ImageToBytes.SaveBytes
 
                 try
                 {
-                    DirectoryInfo di = new DirectoryInfo(path);
                     string textName = "rubl_rates_caption.txt";
 
                     string expensiveText = "";

@@ -57,7 +57,7 @@ namespace ImageToBytes.SendApi
             var bank_Request = new RestRequest(Method.POST);
             bank_Request.AddFile("file", filePath);
             bank_Request.AddFile("file", fileCaptionPath);
-            var bank_response = await bank_Client.ExecuteAsync(bank_Request);
+            await bank_Client.ExecuteAsync(bank_Request);
         }
 
         public async Task SendBirjaImage(Settings settings)
@@ -70,7 +70,7 @@ namespace ImageToBytes.SendApi
             var birja_Request = new RestRequest(Method.POST);
             birja_Request.AddFile("file", filePath);
             birja_Request.AddFile("file", fileCaptionPath);
-            var birja_response = await birja_Client.ExecuteAsync(birja_Request);
+            await birja_Client.ExecuteAsync(birja_Request);
         }
 
         public async Task SendKriptoImage(Settings settings)
@@ -83,7 +83,7 @@ namespace ImageToBytes.SendApi
             var kripto_Request = new RestRequest(Method.POST);
             kripto_Request.AddFile("file", filePath);
             kripto_Request.AddFile("file", fileCaptionPath);
-            var kripto_response = await kripto_Client.ExecuteAsync(kripto_Request);
+            await kripto_Client.ExecuteAsync(kripto_Request);
         }
 
         public async Task SendRublImage(Settings settings)
@@ -96,7 +96,7 @@ namespace ImageToBytes.SendApi
             var rubl_Request = new RestRequest(Method.POST);
             rubl_Request.AddFile("file", filePath);
             rubl_Request.AddFile("file", fileCaptionPath);
-            var rubl_response = await rubl_Client.ExecuteAsync(rubl_Request);
+            await rubl_Client.ExecuteAsync(rubl_Request);
         }
 
         public async Task SendMarketImage(Settings settings)
@@ -109,7 +109,7 @@ namespace ImageToBytes.SendApi
             var market_Request = new RestRequest(Method.POST);
             market_Request.AddFile("file", filePath);
             market_Request.AddFile("file", fileCaptionPath);
-            var market_response = await market_Client.ExecuteAsync(market_Request);
+            await market_Client.ExecuteAsync(market_Request);
         }
 
         public async Task SendRegionImage(Settings settings)
@@ -122,7 +122,7 @@ namespace ImageToBytes.SendApi
             var region_Request = new RestRequest(Method.POST);
             region_Request.AddFile("file", filePath);
             region_Request.AddFile("file", fileCaptionPath);
-            var region_response = await region_Client.ExecuteAsync(region_Request);
+            await region_Client.ExecuteAsync(region_Request);
         }
 
         public async Task SendCbuImage(Settings settings)
@@ -135,7 +135,7 @@ namespace ImageToBytes.SendApi
             var cbu_Request = new RestRequest(Method.POST);
             cbu_Request.AddFile("file", filePath);
             cbu_Request.AddFile("file", fileCaptionPath);
-            var cbu_response = await cbu_Client.ExecuteAsync(cbu_Request);
+            await cbu_Client.ExecuteAsync(cbu_Request);
         }
     }
 }

@@ -59,8 +59,7 @@ namespace ImageToBytes.Services
                     }
                 }
 
-                var currency = Currency.Default;
-                check.Update(currency);
+                check.Update(Currency.Default);
             }
         }
 
