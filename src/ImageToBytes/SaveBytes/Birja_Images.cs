@@ -60,7 +60,7 @@ namespace ImageToBytes.SaveBytes
             {
                 throw;
             }
-            return Task.FromResult(Task.FromResult(0));
+            return Task.CompletedTask;
         }
     }
 }

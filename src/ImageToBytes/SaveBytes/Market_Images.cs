@@ -70,7 +70,7 @@ namespace ImageToBytes.SaveBytes
             {
                 throw;
             }
-            return Task.FromResult(Task.FromResult(0));
+            return Task.CompletedTask;
         }
     }
 }

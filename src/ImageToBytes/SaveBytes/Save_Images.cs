@@ -61,7 +61,7 @@ namespace ImageToBytes.SaveBytes
             {
                 _logger?.LogError($"{DateTime.Now:u}\t\t|" + ex.Message);
             }
-            return Task.FromResult(Task.FromResult(0));
+            return Task.CompletedTask;
         }
     }
 }
